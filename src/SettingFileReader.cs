@@ -65,6 +65,8 @@ namespace RemoteTalkEditor
 			m_dirpath = path;
 		}
 
+		public static String getDirPath() { return m_dirpath; }
+
 		static String m_dirpath = "";
 		static Dictionary<string, DateTime> m_updateTimes = new Dictionary<string, DateTime>();
 		static Dictionary<string, Dictionary<string, string>> m_params = new Dictionary<string, Dictionary<string, string>>();
