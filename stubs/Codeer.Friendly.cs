@@ -90,9 +90,8 @@ namespace Codeer.Friendly.Windows.NativeStandardControls
 {
 	public class NativeButton
 	{
-		public NativeButton(WindowControl window) { this.window = window; }
+		public NativeButton(WindowControl window) { }
 		public void EmulateClick() { }
-		private readonly WindowControl window;
 	}
 }
 
