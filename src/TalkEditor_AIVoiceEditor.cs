@@ -123,19 +123,17 @@ namespace RemoteTalkEditor
 		public bool Save(String filename)
 		{
 			// The hook must stay active for the whole save so the save window and file name can be
-			// captured; it is ended even if SaveImpl returns false, but not if it throws.
+			// captured; it is ended however SaveImpl ends.
 			hook.StartHookDll(filename);
-			var result = SaveImpl(filename, null);
-			hook.EndHookDll();
-			return result;
+			try { return SaveImpl(filename, null); }
+			finally { hook.EndHookDll(); }
 		}
 
 		public bool SaveAll(String filename, String delimiter)
 		{
 			hook.StartHookDll(filename);
-			var result = SaveImpl(filename, delimiter);
-			hook.EndHookDll();
-			return result;
+			try { return SaveImpl(filename, delimiter); }
+			finally { hook.EndHookDll(); }
 		}
 
 		public bool SaveImpl(String filename, String delimiter)

@@ -27,7 +27,7 @@ namespace RemoteTalkEditor
 		}
 		public void Dispose()
 		{
-			if (!ServiceControl2.IsHostStarted)
+			if (ServiceControl2.IsHostStarted)
 				ServiceControl2.CloseHost(HostCloseMode.Default);
 		}
 		public Boolean Exists()
@@ -105,6 +105,9 @@ namespace RemoteTalkEditor
 
 		public void Play()
 		{
+			if (null == talker)
+				return;
+
 			speakingState = talker.Speak(talkText);
 			speakingState.Wait();
 		}
@@ -119,7 +122,7 @@ namespace RemoteTalkEditor
 
 		public bool Save(String filename)
 		{
-			if (null == originalText)
+			if (null == talker)
 				return false;
 
 			if (!talker.OutputWaveToFile(talkText, filename + ".wav"))

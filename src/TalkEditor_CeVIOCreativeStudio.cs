@@ -42,7 +42,7 @@ namespace RemoteTalkEditor
 		}
 		public void Dispose()
 		{
-			if (!ServiceControl.IsHostStarted)
+			if (ServiceControl.IsHostStarted)
 				ServiceControl.CloseHost(HostCloseMode.Default);
 		}
 		public Boolean Exists()
@@ -119,6 +119,9 @@ namespace RemoteTalkEditor
 
 		public void Play()
 		{
+			if (null == talker)
+				return;
+
 			speakingState = talker.Speak(talkText);
 			speakingState.Wait();
 		}
@@ -133,7 +136,7 @@ namespace RemoteTalkEditor
 
 		public bool Save(String filename)
 		{
-			if (null == originalText)
+			if (null == talker)
 				return false;
 
 			if (!talker.OutputWaveToFile(talkText, filename + ".wav"))

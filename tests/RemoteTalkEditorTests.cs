@@ -37,6 +37,8 @@ namespace RemoteTalkEditor.Tests
 			// Five characters at the preset's Speed 40 last 833 ms: 13328 samples at 16 kHz.
 			Assert.Equal(44 + 2 * 13328, new FileInfo(name + ".wav").Length);
 			Assert.Equal(new FileInfo(name + "-0.wav").Length, new FileInfo(name + "-1.wav").Length);
+			// The end of input closes the host that Setup started.
+			Assert.False(("CeVIO_AI" == editor) ? new TalkEditor_CeVIOAI(editor).Exists() : new TalkEditor_CeVIOCreativeStudio(editor).Exists());
 		}
 
 		[Theory]
@@ -56,8 +58,8 @@ namespace RemoteTalkEditor.Tests
 		}
 
 		[Theory]
-		[InlineData("CeVIO_AI", "Text なし＞こんにちは", "False", "プリセット \"なし\" が存在しません")]
-		[InlineData("CeVIO_CS7", "Text ささら", "False", "プリセット \"ささら\" が存在しません")]
+		[InlineData("CeVIO_AI", "Text なし＞こんにちは\nPlay\nSave voice", "False\nFalse", "プリセット \"なし\" が存在しません")]
+		[InlineData("CeVIO_CS7", "Text ささら\nPlay\nSave voice", "False\nFalse", "プリセット \"ささら\" が存在しません")]
 		[InlineData("CeVIO_AI", "Text タカハシ＞こんにちは", "False", "タカハシ はまだ非対応")]
 		[InlineData("CeVIO_CS7", "Text マキ＞こんにちは", "False", "弦巻マキ (日) はまだ非対応")]
 		[InlineData("CeVIO_AI", "Text マキ＞こんにちは", "False", "\"弦巻マキ (日)\"は存在しないか")]
@@ -81,6 +83,14 @@ namespace RemoteTalkEditor.Tests
 			var writer = new StringWriter();
 			Assert.Equal(exitCode, Program.Start(new[] { editor }, new StringReader("Exists"), writer));
 			Assert.Equal(Lines(output), writer.ToString());
+		}
+
+		[Fact]
+		public void BouyomiChanTakesTextWithoutTheSeparatorAsAPresetName()
+		{
+			// Linux has no user32: past the split, the first window message throws a TypeLoadException.
+			var ex = Record.Exception(() => new TalkEditor_BouyomiChan("BouyomiChan").Text("こんにちは"));
+			Assert.True(null == ex || ex is TypeLoadException, ex?.ToString());
 		}
 
 		[Fact]
