@@ -232,7 +232,7 @@ namespace RemoteTalkEditor
 		{
 			foreach (IntPtr hWnd in hWndList)
 			{
-				if (GetClassName(hWnd).ToString().Equals(name))
+				if (GetClassName(hWnd).Equals(name))
 				{
 					return hWnd;
 				}
@@ -240,7 +240,7 @@ namespace RemoteTalkEditor
 
 			foreach (IntPtr hWnd in hWndList)
 			{
-				if (0 <= GetClassName(hWnd).ToString().IndexOf(name))
+				if (0 <= GetClassName(hWnd).IndexOf(name))
 				{
 					return hWnd;
 				}
