@@ -14,8 +14,6 @@ namespace RemoteTalkEditor
 		public String GetEditorName() { return this.EDITOR_NAME; }
 		public ResultTalkEditorSetup Setup()
 		{
-			Version ver = ServiceControl2.HostVersion;
-
 			HostStartResult ret = ServiceControl2.StartHost(false);
 			if (ret != HostStartResult.Succeeded)
 				return ResultTalkEditorSetup.ERROR;

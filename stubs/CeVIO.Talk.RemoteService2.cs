@@ -11,7 +11,6 @@ namespace CeVIO.Talk.RemoteService2
 	public static class ServiceControl2
 	{
 		public static bool IsHostStarted { get; private set; }
-		public static Version HostVersion { get { return IsHostStarted ? new Version(8, 0) : null; } }
 		public static HostStartResult StartHost(bool noWait) { IsHostStarted = true; return HostStartResult.Succeeded; }
 		public static void CloseHost(HostCloseMode mode) { IsHostStarted = false; }
 	}
